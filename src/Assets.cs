@@ -173,7 +173,7 @@ namespace ShungiteItem
         {
             // canStack is false, so reusing the equipment refreshes a single buff rather than
             // adding more shield.
-            BuffDef sphynxheartBuffDef = new BuffDef
+            BuffDef shungiteBuffDef = new BuffDef
             {
                 name = "Shungite Shield",
                 iconPath = IconPath,
@@ -182,8 +182,8 @@ namespace ShungiteItem
                 isDebuff = false,
             };
 
-            CustomBuff SphynxBuff = new CustomBuff(sphynxheartBuffDef);
-            shungiteBuffIndex = BuffAPI.Add(SphynxBuff);
+            CustomBuff customBuff = new CustomBuff(shungiteBuffDef);
+            shungiteBuffIndex = BuffAPI.Add(customBuff);
         }
         /// <summary>
         /// Token keys must match those set on the equipment definition; the 75% and 15 seconds in
