@@ -192,11 +192,11 @@ namespace ShungiteItem
         private static void AddLanguageTokens()
         {
             LanguageAPI.Add("SHUNGITE_NAME", "Shungite");
-            LanguageAPI.Add("SHUNGITE_PICKUP", $"Provides <style=cIsUtility>75% shield</style> for <style=cIsUtility>15 seconds</style>.");
-            LanguageAPI.Add("SHUNGITE_DESC", $"Grants a protective shield. \n" +
-                 $"<style=cIsUtility>Shield</style> : Provides <style=cIsUtility>75% shield</style> for <style=cIsUtility>15 seconds</style>.");
-			LanguageAPI.Add("SHUNGITE_LORE", $"" +
-				 $"Anyways, um... I bought a whole bunch of shungite rocks, do you know what shungite is? Anybody know what shungite is? No, not Suge Knight, I think he's locked up in prison. I'm talkin' shungite. Anyways, it's a two billion year-old like, rock stone that protects against frequencies and unwanted frequencies that may be traveling in the air. That's my story, I bought a whole bunch of stuff. Put 'em around the la casa. Little pyramids, stuff like that.");
+            LanguageAPI.Add("SHUNGITE_PICKUP", "Provides <style=cIsUtility>75% shield</style> for <style=cIsUtility>15 seconds</style>.");
+            LanguageAPI.Add("SHUNGITE_DESC", "Grants a protective shield. \n" +
+                 "<style=cIsUtility>Shield</style> : Provides <style=cIsUtility>75% shield</style> for <style=cIsUtility>15 seconds</style>.");
+			LanguageAPI.Add("SHUNGITE_LORE",
+				 "Anyways, um... I bought a whole bunch of shungite rocks, do you know what shungite is? Anybody know what shungite is? No, not Suge Knight, I think he's locked up in prison. I'm talkin' shungite. Anyways, it's a two billion year-old like, rock stone that protects against frequencies and unwanted frequencies that may be traveling in the air. That's my story, I bought a whole bunch of stuff. Put 'em around the la casa. Little pyramids, stuff like that.");
         }
     }
 }
